@@ -118,6 +118,7 @@ public class cGame : MonoBehaviour
                 Transform tWindow = c.FindChild("Win_LevelStart");
                 tWindow.FindChild("Text").FindChild("nums").GetComponent<UILabel>().text = cBikeGlobal.m_currentLevel + "-" + cBikeGlobal.m_subLevel;
                 tWindow.gameObject.SetActive(true);
+                m_bike.GetComponent<BikeControl>().StartLevel();
             }
             return;
         }
@@ -162,7 +163,7 @@ public class cGame : MonoBehaviour
                 m_waitBeforeEndSubLevel = 3f;
                 
                 // Stop bike
-                m_bike.GetComponent<cBikeControl>().engineStop();
+                m_bike.GetComponent<BikeControl>().FinishLevel();
 
                 // Show window
                 Transform c = GameObject.Find("UIPrefab").transform.FindChild("Camera");

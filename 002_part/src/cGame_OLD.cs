@@ -329,7 +329,7 @@ public class cGame_OLD : MonoBehaviour
                     cBikeParams tParams = m_racers[i].m_racer.m_bikeParams.clone();
 
                     // Reset bike
-                    Destroy(m_racers[i].gameObject.transform.parent.gameObject);
+                    Destroy(m_racers[i].gameObject.transform.root.gameObject);
                     m_racers[i] = createBike(pos, spriteIndex, isHumanControl, name, tParams);
 
                     if (i == 0)
@@ -544,7 +544,8 @@ public class cGame_OLD : MonoBehaviour
 
         CarController2D tCarControl2D = tCar.GetComponent<CarController2D>();
         tCarControl2D.m_isDead = false;
-        cBikeAnim tBikeAnim = tCar.GetComponent<cBikeAnim>();
+        BikeAnimation tBikeAnim = tCar.GetComponent<BikeAnimation>();
+        tBikeAnim.SetBikeIndex(spriteIndex);
 
         tCarControl2D.gameObject.name = name;
 
