@@ -157,7 +157,7 @@ public static class Scenes
 	{
 		Audio();
 		Add<cGame>(Make("Code"));
-		GameObject bike = Make("Bike", null, 5, 1.2f);
+		GameObject bike = Make("Bike", null, 5, 3f);
 		Body(bike);
 		BikeControl control = Add<BikeControl>(bike);
 		control.forcedWheels = new Collider2D[] { Wheel("WheelBack", bike.transform, -0.8f), Wheel("WheelFront", bike.transform, 0.8f) };
