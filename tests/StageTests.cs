@@ -8,7 +8,7 @@ public class StageTests
 	static Transform Bike { get { return GameObject.Find("Bike").transform; } }
 	static GameObject Window(string name) { return World.Find("UIPrefab/Camera/" + name); }
 
-	static void StartStage(int level, int sub)
+	internal static void StartStage(int level, int sub)
 	{
 		World.Start("Logo", level, sub);
 		Host.LoadScene(cBikeGlobal.getLevelSceneName(level));
