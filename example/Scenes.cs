@@ -47,12 +47,16 @@ public static class Scenes
 
 	static AudioClip Clip(string name) { return AudioClip.Create(name, 22050, 1, 44100, false); }
 
-	static void Audio()
+	/// <summary>Music in every scene; the AudioManager only in the first scene, which keeps it.</summary>
+	static void Audio(bool manager = false)
 	{
-		AudioManager m = Add<AudioManager>(Make("AudioManager"));
-		m.volumeLevels = new StringFloat[] {
-			new StringFloat { type = "Master", value = 1f }, new StringFloat { type = "Music", value = 0.5f },
-			new StringFloat { type = "Bike", value = 0.8f } };
+		if (manager)
+		{
+			AudioManager m = Add<AudioManager>(Make("AudioManager"));
+			m.volumeLevels = new StringFloat[] {
+				new StringFloat { type = "Master", value = 1f }, new StringFloat { type = "Music", value = 0.5f },
+				new StringFloat { type = "Bike", value = 0.8f } };
+		}
 		GameObject music = Make("Music");
 		AudioController ac = Add<AudioController>(music);
 		ac.type = "Music";
@@ -82,7 +86,7 @@ public static class Scenes
 
 	static void Logo()
 	{
-		Audio();
+		Audio(true);
 		Add<cLogo>(Make("Logo"));
 	}
 

@@ -75,6 +75,7 @@ public class KitTests
 	{
 		World.Start("Logo");
 		AudioManager m = AudioManager.audioManager;
+		Assert.NotNull(m);
 		Assert.Equal(0.02f, AudioListener.volume);
 		Host.RunSeconds(0.3f);
 		Assert.InRange(AudioListener.volume, 0.01f, 0.99f);
@@ -93,7 +94,8 @@ public class KitTests
 	[Fact]
 	public void MusicVolumeFollowsItsLevel()
 	{
-		World.Start("Menu");
+		World.Start("Logo");
+		Host.LoadScene("Menu");
 		AudioSource music = GameObject.Find("Music").GetComponent<AudioSource>();
 		Host.Run(2);
 		Assert.Equal(0.5f, music.volume);
@@ -105,7 +107,8 @@ public class KitTests
 	[Fact]
 	public void OptionsSliderShowsAndSetsItsLevel()
 	{
-		World.Start("Menu");
+		World.Start("Logo");
+		Host.LoadScene("Menu");
 		World.Click("UIPrefab/Camera/MainMenu/butt_Options");
 		UISlider slider = World.Find("UIPrefab/Camera/Options/BikeSlider").GetComponent<UISlider>();
 		Assert.Equal(0.8f, slider.sliderValue);

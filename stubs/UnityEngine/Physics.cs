@@ -139,6 +139,7 @@ namespace UnityEngine
 	{
 		public static Vector2 gravity = new Vector2(0, -9.81f);
 		internal const float contactMargin = 0.02f;
+		internal const float friction = 0.4f;
 		private static HashSet<long> m_ignored = new HashSet<long>();
 		internal static void Reset() { m_ignored.Clear(); }
 		public static void IgnoreLayerCollision(int layer1, int layer2)
@@ -230,6 +231,8 @@ namespace UnityEngine
 			body.transform.position += (Vector3)(n * (r - d));
 			float into = Vector2.Dot(body.velocity, n);
 			if (into < 0) body.velocity -= n * into;
+			// Static friction: a body sliding slower than the contact's grip comes to rest on it.
+			if (into < 0 && body.velocity.magnitude <= friction * -into) body.velocity = Vector2.zero;
 		}
 	}
 }
