@@ -230,9 +230,10 @@ namespace UnityEngine
 			n = d > 1e-6f ? n / d : new Vector2(-(s[1] - s[0]).y, (s[1] - s[0]).x).normalized;
 			body.transform.position += (Vector3)(n * (r - d));
 			float into = Vector2.Dot(body.velocity, n);
-			if (into < 0) body.velocity -= n * into;
+			if (into >= 0) return;
+			body.velocity -= n * into;
 			// Static friction: a body sliding slower than the contact's grip comes to rest on it.
-			if (into < 0 && body.velocity.magnitude <= friction * -into) body.velocity = Vector2.zero;
+			if (body.velocity.magnitude <= friction * -into) body.velocity = Vector2.zero;
 		}
 	}
 }
