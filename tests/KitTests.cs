@@ -149,21 +149,23 @@ public class KitTests
 		return list;
 	}
 
-	[Fact]
-	public void LevelGeneratorChainsSegmentsByPivot()
+	/// <summary>Starts an empty scene with a LevelGenerator over three segments, set up by setup, and runs a frame.</summary>
+	static void Generate(System.Action<LevelGenerator> setup)
 	{
 		World.Start(null);
 		GameObject[] prefabs = { (GameObject)Resources.Load("Worlds/hill"), (GameObject)Resources.Load("Worlds/ramp"), (GameObject)Resources.Load("Worlds/flat") };
-		LevelGenerator gen = null;
-		Host.Build(() => { gen = new GameObject("Gen").AddComponent<LevelGenerator>(); gen.prefabs = prefabs; gen.length = 100; });
+		Host.Build(() => { LevelGenerator gen = new GameObject("Gen").AddComponent<LevelGenerator>(); gen.prefabs = prefabs; setup(gen); });
 		Host.Run(1);
+	}
+
+	[Fact]
+	public void LevelGeneratorChainsSegmentsByPivot()
+	{
+		Generate(gen => gen.length = 100);
 		List<Vector3> random = Segments();
 		Assert.Equal(5, random.Count);
 		for (int i = 1; i < random.Count; i++) Assert.Equal(20f, random[i].x - random[i - 1].x);
-		World.Start(null);
-		prefabs = new[] { (GameObject)Resources.Load("Worlds/hill"), (GameObject)Resources.Load("Worlds/ramp"), (GameObject)Resources.Load("Worlds/flat") };
-		Host.Build(() => { gen = new GameObject("Gen").AddComponent<LevelGenerator>(); gen.prefabs = prefabs; gen.DEBUG = true; gen.DEBUG_StartFrom = 1; });
-		Host.Run(1);
+		Generate(gen => { gen.DEBUG = true; gen.DEBUG_StartFrom = 1; });
 		Assert.Equal(new List<Vector3> { Vector3.zero, new Vector3(20, 1.5f, 0) }, Segments());
 	}
 
