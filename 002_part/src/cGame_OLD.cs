@@ -321,7 +321,7 @@ public class cGame_OLD : MonoBehaviour
                     string name = m_racers[i].m_racer.m_name;
 
                     // The replacement keeps the name, sprite, control type and a copy of the
-                    // parameters, and appears 1 unit ahead and 5 units up. The old bike's parent
+                    // parameters, and appears 1 unit ahead and 5 units up. The old bike's root
                     // object is destroyed.
                     Vector3 pos = m_racers[i].gameObject.transform.position;
                     pos.x += 1.0f;
