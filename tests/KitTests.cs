@@ -55,7 +55,7 @@ public class KitTests
 		Assert.Equal("b1_0020", sr.sprite.name);
 		Input.SetAxis("Horizontal", 0);
 		Host.RunSeconds(2);
-		Assert.Equal("b1_0009", sr.sprite.name);
+		Assert.Equal("b1_0010", sr.sprite.name);
 	}
 
 	[Fact]
@@ -87,6 +87,7 @@ public class KitTests
 		Assert.Equal(0f, m.Get("Nothing"));
 		Host.LoadScene("Logo");
 		Host.Run(1);
+		Assert.Equal(0.4f, AudioListener.volume);
 		Assert.Same(m, AudioManager.audioManager);
 		Assert.Single(Host.FindAll<AudioManager>());
 	}
@@ -247,5 +248,9 @@ public class KitTests
 		World.Find("Windows/butt_Credits").SendMessage("OnMouseOver");
 		Host.Run(1);
 		Assert.True(credits.activeSelf);
+		ui.gameObject.SetActive(false);
+		ui.gameObject.SetActive(true);
+		ui.Open("Records");
+		Assert.True(records.activeSelf);
 	}
 }

@@ -1,7 +1,7 @@
 /*
  * Holds named volume levels in one persistent instance, reached through the static audioManager
  * field. Awake keeps the first instance across scene loads and destroys later copies. Enabling
- * fades the global listener volume up from zero to the "Master" level. Lookups scan the array by
+ * the shared instance fades the global listener volume up from zero to the "Master" level. Lookups scan the array by
  * name, and Set writes every matching entry, applying "Master" to the listener at once.
  */
 using System;
@@ -47,7 +47,8 @@ public  class AudioManager : MonoBehaviour
 
     public virtual void  OnEnable()
     {
-        StartCoroutine(FadeIn());
+        if (audioManager == this)
+            StartCoroutine(FadeIn());
     }
 
     public virtual IEnumerator  FadeIn()

@@ -49,7 +49,7 @@ public  class BikeAnimation : MonoBehaviour
         if (Input.GetAxis("Horizontal") < 0)
             curVal = Mathf.MoveTowards(curVal, framesCount - 1, Time.deltaTime * FPS);
         if (Input.GetAxis("Horizontal") == 0)
-            curVal = Mathf.MoveTowards(curVal, framesCount / 2 - 1, Time.deltaTime * FPS);
+            curVal = Mathf.MoveTowards(curVal, (framesCount - 1) / 2, Time.deltaTime * FPS);
         sr.sprite = sprites[Mathf.RoundToInt(curVal)];
     }
 

@@ -148,7 +148,7 @@ public  class BikeSound : MonoBehaviour
             if ((bool)EngineSource)
             {
                 EngineSource.pitch = Mathf.MoveTowards(EngineSource.pitch, newPitch, Time.deltaTime * 20);
-                EngineSource.volume = Mathf.MoveTowards(EngineSource.volume, newVolume * volume, Time.deltaTime * 10);
+                EngineSource.volume = Mathf.MoveTowards(EngineSource.volume, newVolume, Time.deltaTime * 10);
             }
             
             if ((bool)GasSource)

@@ -33,7 +33,7 @@ using UnityScript.Lang;
 	}
 
     public void GetChildren() {
-        Transform[] children = GetComponentsInChildren<Transform>();
+        Transform[] children = GetComponentsInChildren<Transform>(true);
 		var t = new Array();
 		foreach(Transform tf in children) if(tf.tag == "UI") t.Add(tf.gameObject);
 		// The root's own transform is included by GetComponentsInChildren, so this object is

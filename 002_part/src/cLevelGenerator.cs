@@ -328,8 +328,10 @@ public class cLevelGenerator : MonoBehaviour
 
         m_groundPoints = loadLevel(level, fromRes);
 
-        // The start marker goes 50 units right of the first ground point. If a disk file is
-        // missing, loadLevel returns null and this indexing throws.
+        // The start marker goes 50 units right of the first ground point. If the file is
+        // missing, loadLevel returns null and the marker stays where it is.
+        if (m_groundPoints == null)
+            return;
         m_start.transform.position = new Vector3( m_groundPoints[0].x + 50, m_groundPoints[0].y, 0);
     }
 
@@ -826,8 +828,8 @@ public class cLevelGenerator : MonoBehaviour
 	}
 
     /// <summary>
-    /// Resources paths omit the extension, while the disk path adds .xml. A missing disk file
-    /// returns null; a missing resource leaves binData null.
+    /// Resources paths omit the extension, while the disk path adds .xml. A missing disk file or
+    /// resource returns null.
     /// </summary>
     private List<Vector2> loadLevel(string filename, bool fromResources)
     {
@@ -835,6 +837,8 @@ public class cLevelGenerator : MonoBehaviour
         if (fromResources)
         {
             TextAsset binData = Resources.Load("LevelsXml/" + filename) as TextAsset;
+            if (binData == null)
+                return null;
             fileData = binData.text;
         }
         else
@@ -919,6 +923,8 @@ public class cLevelGenerator : MonoBehaviour
             int sortingOrder = int.Parse(node.Attributes[6].InnerText);
 
             GameObject obj = Instantiate(Resources.Load("Worlds/#Decorations/" +node.Attributes[5].InnerText) ) as GameObject;
+            // The stored path, landmark prefix included, becomes the name that saveLevel writes back.
+            obj.name = node.Attributes[5].InnerText;
             obj.transform.position = pos;
             obj.transform.eulerAngles = angle;
             obj.transform.localScale = scaleV;

@@ -108,17 +108,18 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() where T : class { return GetComponent(typeof(T)) as T; }
-		public T[] GetComponentsInChildren<T>() where T : class
+		public T[] GetComponentsInChildren<T>() where T : class { return GetComponentsInChildren<T>(false); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class
 		{
 			List<T> list = new List<T>();
-			Collect(transform, list);
+			Collect(transform, list, includeInactive);
 			return list.ToArray();
 		}
-		private static void Collect<T>(Transform t, List<T> list) where T : class
+		private static void Collect<T>(Transform t, List<T> list, bool includeInactive) where T : class
 		{
-			if (!t.gameObject.activeSelf) return;
+			if (!t.gameObject.activeSelf && !includeInactive) return;
 			foreach (Component c in t.gameObject.m_components) if (c is T) list.Add(c as T);
-			foreach (Transform child in t.m_children) Collect(child, list);
+			foreach (Transform child in t.m_children) Collect(child, list, includeInactive);
 		}
 
 		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
@@ -149,6 +150,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : class { return m_gameObject.GetComponent<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : class { return m_gameObject.GetComponentsInChildren<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string method) { m_gameObject.SendMessage(method); }
 		public void SendMessage(string method, object value) { m_gameObject.SendMessage(method, value); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
