@@ -1,8 +1,9 @@
 /*
  * Holds named volume levels in one persistent instance, reached through the static audioManager
  * field. Awake keeps the first instance across scene loads and destroys later copies. Enabling
- * the shared instance fades the global listener volume up from zero to the "Master" level. Lookups scan the array by
- * name, and Set writes every matching entry, applying "Master" to the listener at once.
+ * the shared instance fades the global listener volume up from zero to the "Master" level.
+ * Lookups scan the array by name, and Set writes every matching entry, applying "Master" to the
+ * listener at once.
  */
 using System;
 using System.Runtime.CompilerServices;
