@@ -1,4 +1,4 @@
-// The bike kit (001_part): control, animation, sound, audio levels, follow scripts, level chaining, decor, windows.
+// The bike kit: control, animation, sound, audio levels, follow scripts, level chaining, decor, windows.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
