@@ -23,7 +23,7 @@ public  class AudioController : MonoBehaviour
         // Waiting one frame gives the AudioManager's Awake a chance to set the static instance
         // before it is read.
         yield return null;
-        if ((bool)AudioManager.audioManager)
+        if (AudioManager.audioManager)
             value = AudioManager.audioManager.GetValue(type);
     }
 

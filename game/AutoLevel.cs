@@ -8,7 +8,7 @@ public  class AutoLevel : MonoBehaviour
     public virtual void  Start()
     {
         GameObject c = GameObject.Find("Code");
-        if ((bool)c)
+        if (c)
             c.BroadcastMessage("onNextLevel", SendMessageOptions.DontRequireReceiver);
     }
 }

@@ -24,7 +24,7 @@ public  class BikeAnimation : MonoBehaviour
 
     public virtual void  Start()
     {
-        if (!(bool)sr)
+        if (!sr)
             sr = (SpriteRenderer)GetComponent(typeof(SpriteRenderer));
         sprites = new Sprite[framesCount];
         for (int i = 0; i < framesCount; i++)

@@ -35,9 +35,9 @@ public  class BikeControl : MonoBehaviour
 
     public virtual void  Awake()
     {
-        if (!(bool)tr)
+        if (!tr)
             tr = transform;
-        if (!(bool)rigid)
+        if (!rigid)
             rigid = (Rigidbody2D)tr.GetComponent(typeof(Rigidbody2D));
         // The centre of mass is set only here, so later changes to COM have no effect.
         rigid.centerOfMass = COM;
@@ -95,7 +95,7 @@ public  class BikeControl : MonoBehaviour
         // bike grounded.
         foreach (Collider2D c in forcedWheels)
         {
-            if (c.IsTouchingLayers((int)collisionMask))
+            if (c.IsTouchingLayers(collisionMask))
                 return true;
         }
         return false;

@@ -75,9 +75,9 @@ public  class BikeSound : MonoBehaviour
         newPitch = 0;
         // volume is the "Bike" multiplier and stays 1 until the AudioManager supplies a level.
         volume = 1;
-        if ((bool)EngineSound)
+        if (EngineSound)
             EngineSource = AddSoundSource(EngineSound, EngineVolume, true, true);
-        if ((bool)IdleSound)
+        if (IdleSound)
             IdleSource = AddSoundSource(IdleSound, IdleVolume, true, true);
         // The gas and landing sources start with no clip; a random clip is assigned each time one
         // plays.
@@ -104,7 +104,7 @@ public  class BikeSound : MonoBehaviour
         // direction and includes vertical motion.
         speed = Vector3.Distance(OldPos, tr.position) / Time.fixedDeltaTime;
         OldPos = tr.position;
-        if ((bool)bikeControl && (bool)LandingSource)
+        if (bikeControl && LandingSource)
         {
             LandingSource.volume = LandingVolume * volume;
             if (bikeControl.bGrounded)
@@ -125,7 +125,7 @@ public  class BikeSound : MonoBehaviour
     {
         if (Time.timeScale > 0)
         {
-            if ((bool)AudioManager.audioManager)
+            if (AudioManager.audioManager)
                 volume = AudioManager.audioManager.Get("Bike");
             // Pitch scales linearly with speed and is then clamped. With the defaults, speed 10
             // gives val 0.5 and pitch 0.9 + 0.4 × 0.5 = 1.1. Speed 30 would give 1.5 and is
@@ -139,19 +139,19 @@ public  class BikeSound : MonoBehaviour
                 newVolume = Mathf.MoveTowards(newVolume, EngineVolume * volume, Time.deltaTime);
             else
                 newVolume = Mathf.MoveTowards(newVolume, EngineVolume * 0.1f * volume, Time.deltaTime);
-            if ((bool)IdleSource)
+            if (IdleSource)
             {
                 IdleSource.pitch = Mathf.MoveTowards(IdleSource.pitch, newPitch, Time.deltaTime * 20);
                 IdleSource.volume = Mathf.MoveTowards(IdleSource.volume, IdleVolume * volume, Time.deltaTime * 20);
             }
             
-            if ((bool)EngineSource)
+            if (EngineSource)
             {
                 EngineSource.pitch = Mathf.MoveTowards(EngineSource.pitch, newPitch, Time.deltaTime * 20);
                 EngineSource.volume = Mathf.MoveTowards(EngineSource.volume, newVolume, Time.deltaTime * 10);
             }
             
-            if ((bool)GasSource)
+            if (GasSource)
             {
                 GasSource.volume = GasVolume * volume;
                 if (Input.GetAxis("Vertical") > 0.1f && !PlayingGass)
@@ -163,9 +163,9 @@ public  class BikeSound : MonoBehaviour
         
         else
         {
-            if ((bool)IdleSource)
+            if (IdleSource)
                 IdleSource.volume = Mathf.MoveTowards(IdleSource.volume, 0, Time.deltaTime * 20);
-            if ((bool)EngineSource)
+            if (EngineSource)
                 EngineSource.volume = Mathf.MoveTowards(EngineSource.volume, 0, Time.deltaTime * 20);
         }
     }

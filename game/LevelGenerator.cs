@@ -37,7 +37,7 @@ public  class LevelGenerator : MonoBehaviour
             int i = Random.Range(0, prefabs.Length);
             GameObject go = Instantiate(prefabs[i], pos, Quaternion.identity) as GameObject;
             Transform pivot = go.transform.Find("pivot");
-            if ((bool)pivot)
+            if (pivot)
             {
                 pos = pivot.position;
             }
@@ -61,7 +61,7 @@ public  class LevelGenerator : MonoBehaviour
             Transform pivot = go.transform.Find("pivot");
             // In debug mode a missing pivot leaves pos unchanged, so the next prefab is placed at
             // the same spot.
-            if ((bool)pivot)
+            if (pivot)
             {
                 pos = pivot.position;
             }

@@ -19,7 +19,7 @@ public  class SnapToTransform : MonoBehaviour
 
     public virtual void  Update()
     {
-        if ((bool)target)
+        if (target)
         {
             Vector3 pos = tr.position;
             if (delta.x != 0)

@@ -13,9 +13,9 @@ public  class UISoundSlider : MonoBehaviour
     {
         // Without a manager, or for an unknown type, the slider shows 0.
         float value = 0;
-        if ((bool)AudioManager.audioManager)
+        if (AudioManager.audioManager)
             value = AudioManager.audioManager.Get(type);
-        if ((bool)slider)
+        if (slider)
         {
             slider.sliderValue = value;
         }
@@ -23,13 +23,13 @@ public  class UISoundSlider : MonoBehaviour
 
     public virtual void  Set(float value)
     {
-        if ((bool)AudioManager.audioManager)
+        if (AudioManager.audioManager)
             AudioManager.audioManager.Set(type, value);
     }
 
     public virtual void  SetVolume(float value)
     {
-        if ((bool)AudioManager.audioManager)
+        if (AudioManager.audioManager)
             AudioManager.audioManager.Set(type, value);
     }
 }

@@ -151,7 +151,7 @@ public class cGame_OLD : MonoBehaviour
 
             // Racers are spaced 3.5 units apart in x, so racer 2 starts 7 units ahead of the base
             // point, all 3 units lower.
-            posStart.x += (((float)i) * 3.5f);
+            posStart.x += i * 3.5f;
             posStart.y -= 3.0f;
 
             CarController2D tBike = createBike(posStart, tBikeSpriteIndex, isHuman, name, tParams);
@@ -600,11 +600,11 @@ public class cGame_OLD : MonoBehaviour
         float tLeft = m_playerMaxSpeed + lineInterpolate(1, -5, 30, -3, lvl);
         float tRight = m_playerMaxSpeed + lineInterpolate(1, 1, 30, 5, lvl);
 
-        ret.m_maxSpeed = lineInterpolate(0, tLeft, (float)(numRacers - 1), tRight, (float)racerID);
+        ret.m_maxSpeed = lineInterpolate(0, tLeft, numRacers - 1, tRight, racerID);
         // Higher racer indices also get a slightly higher minimum speed and acceleration. Racer 4
         // gets 74% of its top speed and an acceleration of 44.
-        ret.m_minSpeed = ret.m_maxSpeed * (0.7f + ((float)racerID * 0.01f));
-        ret.m_acc = 50f * (0.8f + ((float)racerID * 0.02f));
+        ret.m_minSpeed = ret.m_maxSpeed * (0.7f + racerID * 0.01f);
+        ret.m_acc = 50f * (0.8f + racerID * 0.02f);
 
         return ret;
     }
