@@ -299,11 +299,11 @@ public class cGame : MonoBehaviour
         xmlFileDoc.LoadXml(buffer);
 
         // Check info
-        XmlNode xmlPath1 = xmlFileDoc.GetElementsByTagName("level")[0];
+        XmlNode levelNode = xmlFileDoc.GetElementsByTagName("level")[0];
         // The attributes are read by position, main then sub, in the order saveLevel writes them.
         // A file holding other numbers is treated as not found, so the level is regenerated.
-        int lvlInFile = int.Parse(xmlPath1.Attributes[0].InnerText);
-        int subLvlInFile = int.Parse(xmlPath1.Attributes[1].InnerText);
+        int lvlInFile = int.Parse(levelNode.Attributes[0].InnerText);
+        int subLvlInFile = int.Parse(levelNode.Attributes[1].InnerText);
 
         if (lvlInFile != lvl || subLvlInFile != subLvl)
         {
@@ -311,20 +311,20 @@ public class cGame : MonoBehaviour
         }
 
         // Spawn tiles
-        XmlNodeList xmlPath2 = xmlFileDoc.GetElementsByTagName("data")[0].ChildNodes;
+        XmlNodeList segmentNodes = xmlFileDoc.GetElementsByTagName("data")[0].ChildNodes;
         m_levelLength = 0f;
-        foreach (XmlNode xmlPath3 in xmlPath2)
+        foreach (XmlNode segmentNode in segmentNodes)
         {
             // The <level> header is a sibling of the segments inside <data>, so it is skipped.
             // Every other child is read as name, x, y by attribute position.
-            if (xmlPath3.Name == "level")
+            if (segmentNode.Name == "level")
             {
                 continue;
             }
 
-            string name = xmlPath3.Attributes[0].InnerText;
-            float x = float.Parse(xmlPath3.Attributes[1].InnerText);
-            float y = float.Parse(xmlPath3.Attributes[2].InnerText);
+            string name = segmentNode.Attributes[0].InnerText;
+            float x = float.Parse(segmentNode.Attributes[1].InnerText);
+            float y = float.Parse(segmentNode.Attributes[2].InnerText);
 
             GameObject tile = (Instantiate(Resources.Load("Worlds/" + name)) as GameObject);
             tile.transform.parent = lvlContainer;
@@ -361,11 +361,11 @@ public class cGame : MonoBehaviour
         string data = file.text;
         XmlDocument xmlFileDoc = new XmlDocument();
         xmlFileDoc.LoadXml(data);
-        XmlNodeList xmlPath = xmlFileDoc.GetElementsByTagName("data")[0].ChildNodes;
-        foreach (XmlNode xmlPath1 in xmlPath)
+        XmlNodeList entryNodes = xmlFileDoc.GetElementsByTagName("data")[0].ChildNodes;
+        foreach (XmlNode entryNode in entryNodes)
         {
-            string tileName = xmlPath1.Attributes[0].InnerText;
-            int num = int.Parse(xmlPath1.Attributes[1].InnerText);
+            string tileName = entryNode.Attributes[0].InnerText;
+            int num = int.Parse(entryNode.Attributes[1].InnerText);
             // Each entry names a segment and a count. The name is added that many times, which
             // weights the random pick; for example, A×3 and B×1 gives A three chances in four. A
             // "levelLength" entry sets the target length instead.
@@ -417,9 +417,9 @@ public class cGame : MonoBehaviour
         }
 
         // Set finish point
-        GameObject tiles = Instantiate(Resources.Load("Worlds/_finish"), p, Quaternion.identity) as GameObject;
-        tiles.transform.parent = lvlContainer;
-        tiles.name = "_finish";
+        GameObject finishTile = Instantiate(Resources.Load("Worlds/_finish"), p, Quaternion.identity) as GameObject;
+        finishTile.transform.parent = lvlContainer;
+        finishTile.name = "_finish";
 
         // The finish sits at p, so progress reaches 1 five units past it.
         m_levelLength = p.x;

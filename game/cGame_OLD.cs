@@ -174,8 +174,8 @@ public class cGame_OLD : MonoBehaviour
         m_playerMarkerPrefab.SetActive(false);
 
         // Sort Cars and set LayerOrders
-        cCarSorter tPlayerInfo = gameObject.AddComponent<cCarSorter>();
-        tPlayerInfo.m_cars = m_racers;
+        cCarSorter tCarSorter = gameObject.AddComponent<cCarSorter>();
+        tCarSorter.m_cars = m_racers;
 
         // Set default parameters
         m_mode = eGameMode.ePREPARE;

@@ -622,17 +622,17 @@ public class cLevelGenerator : MonoBehaviour
                 // acos of the horizontal distance over the straight-line distance gives the slope
                 // in degrees, negated when the end is lower. From (100,0) to (110,10): 10/14.14 is
                 // 0.707, giving 45.
-                float scal = (hitEnd.point.x - hitStart.point.x) / (hitEnd.point - hitStart.point).magnitude;
-                scal = ((Mathf.Acos(scal) / Mathf.PI) * 180);
+                float tilt = (hitEnd.point.x - hitStart.point.x) / (hitEnd.point - hitStart.point).magnitude;
+                tilt = ((Mathf.Acos(tilt) / Mathf.PI) * 180);
                 if (hitEnd.point.y < hitStart.point.y)
                 {
-                    scal = -scal;
+                    tilt = -tilt;
                 }
 				
 				bool isRepeat= false;
 				// Rejects tilts steeper than 25 degrees either way, or steeper than 15 degrees
 				// going uphill.
-				if( Mathf.Abs(scal)>25 || (Mathf.Abs(scal)>15 && hitEnd.point.y > hitStart.point.y) )
+				if( Mathf.Abs(tilt)>25 || (Mathf.Abs(tilt)>15 && hitEnd.point.y > hitStart.point.y) )
 				{
 					// Destroy takes effect only after the current frame, so the rejected piece is
 					// deactivated in the meantime.
@@ -645,7 +645,7 @@ public class cLevelGenerator : MonoBehaviour
 				Vector3 pos = hitStart.point;
 				
 				obstacle.transform.position = pos;
-                obstacle.transform.eulerAngles = new Vector3(0, 0, scal);
+                obstacle.transform.eulerAngles = new Vector3(0, 0, tilt);
                                 
                 // Advancing by the footprint puts the next piece directly after this one.
                 curLength += colSize;
@@ -705,9 +705,9 @@ public class cLevelGenerator : MonoBehaviour
 			RaycastHit2D hit = Physics2D.Raycast(new Vector2(curLength, 1000), new Vector2(0, -1), 10000);
 			if (hit.collider)
 			{
-				cPhysicObject objj = pack.getRandomObject();
+				cPhysicObject physicObject = pack.getRandomObject();
 
-				GameObject obj = Instantiate(objj.m_prefab) as GameObject;
+				GameObject obj = Instantiate(physicObject.m_prefab) as GameObject;
 				obj.transform.parent = m_physicsObjectsContainer.transform;
 				
 				SpriteRenderer[] spr = obj.GetComponentsInChildren<SpriteRenderer>();
@@ -878,8 +878,8 @@ public class cLevelGenerator : MonoBehaviour
 
         // Attributes are read by position: p is x, y; dec is x, y, z, ang, scale, prefab,
         // sortingOrder; obst is x, y, z, ang, prefab; finishPos is x, y, z.
-        XmlNodeList nodeList0 = doc.GetElementsByTagName("landscape")[0].ChildNodes;
-        foreach (XmlNode node in nodeList0)
+        XmlNodeList landscapeNodes = doc.GetElementsByTagName("landscape")[0].ChildNodes;
+        foreach (XmlNode node in landscapeNodes)
         {
             Vector2 vec = new Vector2();
             vec.x = float.Parse(node.Attributes[0].InnerText);
@@ -906,8 +906,8 @@ public class cLevelGenerator : MonoBehaviour
 
         m_decorContainer = new GameObject();
         m_decorContainer.name = "Decorations";
-        XmlNodeList nodeList1 = doc.GetElementsByTagName("decor")[0].ChildNodes;
-        foreach (XmlNode node in nodeList1)
+        XmlNodeList decorNodes = doc.GetElementsByTagName("decor")[0].ChildNodes;
+        foreach (XmlNode node in decorNodes)
         {
             Vector3 pos = new Vector3();
             pos.x = float.Parse(node.Attributes[0].InnerText);
@@ -941,8 +941,8 @@ public class cLevelGenerator : MonoBehaviour
 
         m_obstaclesContainer = new GameObject();
         m_obstaclesContainer.name = "Obstacles";
-        XmlNodeList nodeList2 = doc.GetElementsByTagName("obstacles")[0].ChildNodes;
-        foreach (XmlNode node in nodeList2)
+        XmlNodeList obstacleNodes = doc.GetElementsByTagName("obstacles")[0].ChildNodes;
+        foreach (XmlNode node in obstacleNodes)
         {
             Vector3 pos = new Vector3();
             pos.x = float.Parse(node.Attributes[0].InnerText);
@@ -988,22 +988,22 @@ public class cLevelGenerator : MonoBehaviour
 		
 		// Hill parameters stop growing at level 20, so they never reach their level-30 endpoints:
 		// minDist tops out at about 23.1, maxDist at 33.1 and ang at 22.1.
-		int tmpValute = curDiff;
-		if(tmpValute > 20) tmpValute = 20;
-		diff.minDist = lineInterpolate(minDiff, 10, maxDiff, 30, tmpValute);
-		diff.maxDist = lineInterpolate(minDiff, 20, maxDiff, 40, tmpValute);
-		diff.ang = lineInterpolate(minDiff, 7, maxDiff, 30, tmpValute);
+		int cappedDiff = curDiff;
+		if(cappedDiff > 20) cappedDiff = 20;
+		diff.minDist = lineInterpolate(minDiff, 10, maxDiff, 30, cappedDiff);
+		diff.maxDist = lineInterpolate(minDiff, 20, maxDiff, 40, cappedDiff);
+		diff.ang = lineInterpolate(minDiff, 7, maxDiff, 30, cappedDiff);
 		
 		// Obstacle gaps use a 1..100 scale capped at level 12, so they shrink only slightly, to
 		// about 28.9..57.8. maxObstSegments grows by integer division, from 1 at levels 1-2 to 5
 		// at level 12.
-		tmpValute = curDiff;
-		if(tmpValute > 12) tmpValute = 12;
-		diff.obstMinDist = lineInterpolate(minDiff, 30, 100, 20, tmpValute);
-		diff.obstMaxDist = lineInterpolate(minDiff, 60, 100, 40, tmpValute);
+		cappedDiff = curDiff;
+		if(cappedDiff > 12) cappedDiff = 12;
+		diff.obstMinDist = lineInterpolate(minDiff, 30, 100, 20, cappedDiff);
+		diff.obstMaxDist = lineInterpolate(minDiff, 60, 100, 40, cappedDiff);
 
 		diff.minObstSegments = 1;
-		diff.maxObstSegments = 1+tmpValute/3;
+		diff.maxObstSegments = 1+cappedDiff/3;
 
 		string s = "length: "+diff.levelLength;
 		s+=" (min: "+diff.minDist+", max: "+diff.maxDist+", ang: "+diff.ang;
