@@ -317,16 +317,14 @@ public class cLevelGenerator : MonoBehaviour
 	
 	public void createLevel_LoadFromFile(int lvlIndex, bool isFromResourceFolder)
 	{
-		bool fromRes = isFromResourceFolder;
-		
 		// Builds a two-digit name for single-digit indexes: 7 gives level07, and 12 gives level12.
 		string level = "level";
 		if(lvlIndex<10)
 			level +="0";
 		level +=lvlIndex;
-		Debug.Log("LOAD LEVEL: "+level+" From Resources: "+fromRes);
+		Debug.Log("LOAD LEVEL: "+level+" From Resources: "+isFromResourceFolder);
 
-        m_groundPoints = loadLevel(level, fromRes);
+        m_groundPoints = loadLevel(level, isFromResourceFolder);
 
         // The start marker goes 50 units right of the first ground point. If the file is
         // missing, loadLevel returns null and the marker stays where it is.
@@ -369,17 +367,16 @@ public class cLevelGenerator : MonoBehaviour
 			Vector2 lastPoint = path[path.Count - 1];
 			
 			Vector2 p = new Vector2(0, 0);
-			float ang = curAng;
 			int dir = 1;
 			if (UnityEngine.Random.Range(0, 100) < 50)
 			{
 				dir = -1;
             }
 
-			// Each step moves right by x and rises or falls by x·tan(A), where A is up to ang
+			// Each step moves right by x and rises or falls by x·tan(A), where A is up to curAng
 			// degrees with a random sign. For x 20 and A -10, the point drops about 3.53.
 			float x = UnityEngine.Random.Range(curMinDist, curMaxDist);
-			float A = UnityEngine.Random.Range(0, ang) * dir;
+			float A = UnityEngine.Random.Range(0, curAng) * dir;
 			float y = x * Mathf.Tan(A * Mathf.PI / 180);
 			
 			p.x = lastPoint.x + x;
@@ -858,7 +855,6 @@ public class cLevelGenerator : MonoBehaviour
                 return null;
             }
 
-            string line = string.Empty;
             while (!sr.EndOfStream)
             {
                 fileData += sr.ReadLine() + "\n";
@@ -899,10 +895,6 @@ public class cLevelGenerator : MonoBehaviour
         Vector3 backgroundPos = m_background.transform.position;
         backgroundPos.y = minY;
         m_background.transform.position = backgroundPos;
-
-        Vector3 backgroundPos2 = m_background.transform.position;
-        backgroundPos2.y = minY;
-        m_background.transform.position = backgroundPos2;
 
         m_decorContainer = new GameObject();
         m_decorContainer.name = "Decorations";
