@@ -18,7 +18,7 @@ public class cBikeGlobal
 	private static bool m_isInited = false;
 	private const string m_progressKey = "progress";
 	private const int m_levelsPerBike = 3;
-	private const int m_maxBikes = 9;
+	public const int m_maxBikes = 9;
 
 	/// <summary>
 	/// Sets the first state once per run; later calls from other scenes keep the current state.

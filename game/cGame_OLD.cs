@@ -107,7 +107,7 @@ public class cGame_OLD : MonoBehaviour
         List<int> listOpenedBikes = new List<int>();
         // AI bikes draw sprite indices from 1 to 9 without the player's index. Each draw removes
         // its entry, so no two racers share a bike. With 5 racers, 4 picks come from 8 choices.
-        for (int i = 1; i <= 9; i++)
+        for (int i = 1; i <= cBikeGlobal.m_maxBikes; i++)
         {
             if (i == tPlayerBike)
             {
@@ -402,7 +402,7 @@ public class cGame_OLD : MonoBehaviour
                 // the level-done window and any bike unlocked here.
                 if (m_playerPlace <= m_placeToWin)
                 {
-                    if (cBikeGlobal.m_currentLevel == 30)
+                    if (cBikeGlobal.m_currentLevel == cBikeGlobal.m_maxLevel)
                     {
                         m_windowGameDone.SetActive(true);
                     }
@@ -502,7 +502,7 @@ public class cGame_OLD : MonoBehaviour
         // Finishing level 30 wraps the level to 1 and returns to the menu. Otherwise the
         // generation scene is loaded for the next level.
         cBikeGlobal.m_currentLevel += 1;
-        if (cBikeGlobal.m_currentLevel > 30)
+        if (cBikeGlobal.m_currentLevel > cBikeGlobal.m_maxLevel)
         {
             cBikeGlobal.m_currentLevel = 1;
             Application.LoadLevel("Menu");
@@ -590,21 +590,21 @@ public class cGame_OLD : MonoBehaviour
         {
             lvl = 1;
         }
-        else if (lvl > 30)
+        else if (lvl > cBikeGlobal.m_maxLevel)
         {
-            lvl = 30;
+            lvl = cBikeGlobal.m_maxLevel;
         }
 
         cBikeParams ret = new cBikeParams();
 
-        float tLeft = m_playerMaxSpeed + lineInterpolate(1, -5, 30, -3, lvl);
-        float tRight = m_playerMaxSpeed + lineInterpolate(1, 1, 30, 5, lvl);
+        float tLeft = m_playerMaxSpeed + lineInterpolate(1, -5, cBikeGlobal.m_maxLevel, -3, lvl);
+        float tRight = m_playerMaxSpeed + lineInterpolate(1, 1, cBikeGlobal.m_maxLevel, 5, lvl);
 
         ret.m_maxSpeed = lineInterpolate(0, tLeft, numRacers - 1, tRight, racerID);
         // Higher racer indices also get a slightly higher minimum speed and acceleration. Racer 4
         // gets 74% of its top speed and an acceleration of 44.
         ret.m_minSpeed = ret.m_maxSpeed * (0.7f + racerID * 0.01f);
-        ret.m_acc = 50f * (0.8f + racerID * 0.02f);
+        ret.m_acc = m_playerAcc * (0.8f + racerID * 0.02f);
 
         return ret;
     }

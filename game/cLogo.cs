@@ -21,8 +21,8 @@ public class cLogo : MonoBehaviour
 			if(cBikeGlobal.m_curBikeIndex<1)
 				cBikeGlobal.m_curBikeIndex =1;
 			else
-				if(cBikeGlobal.m_curBikeIndex >9 )
-					cBikeGlobal.m_curBikeIndex =9;	
+				if(cBikeGlobal.m_curBikeIndex > cBikeGlobal.m_maxBikes)
+					cBikeGlobal.m_curBikeIndex = cBikeGlobal.m_maxBikes;	
 			Application.LoadLevel("Menu");
 		}
 	}
